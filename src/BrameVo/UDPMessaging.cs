@@ -15,6 +15,8 @@ namespace VeldeLio
 		}
 	}
 
+	public delegate void UdpChannelMessageReceivedEventHandler(object sender, UdpChannelMessageReceivedEventArgs e);
+
 	public class UdpChannelMessageReceivedEventArgs : EventArgs
 	{
 		UdpChannelMessage message;
@@ -47,11 +49,11 @@ namespace VeldeLio
 
 		public UdpChannel(int port)
 		{
-			_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.IP);
+			_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 			_socket.EnableBroadcast = true;
 			_socket.Bind(new IPEndPoint(IPAddress.Any, port));
 
-			_reMessage = new Regex(@"(?:(?<name>[-a-zA-Z0-9/]+):)(?:\s*(?<value>.+)?)");
+			_reMessage = new Regex(@"(?:(?<name>[-a-zA-Z0-9/_]+):)(?:\s*(?<value>.+)?)");
 			BeginReceiveNextMessage();
 		}
 
@@ -127,6 +129,8 @@ namespace VeldeLio
 					}
 				}
 			}
+			else
+				return null;
 			return message;
 		}
 	}

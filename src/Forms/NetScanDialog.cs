@@ -11,6 +11,7 @@ namespace VeldeLio
 
 		private UdpChannel chnl = new UdpChannel(0);
 		DeviceInfo _selectedDevice = null;
+		IPAddress _scanAddress = IPAddress.Broadcast;
 
 		public NetScanDialog()
 		{
@@ -23,6 +24,12 @@ namespace VeldeLio
 		public DeviceInfo SelectedDevice
 		{
 			get { return _selectedDevice; }
+		}
+
+		public IPAddress ScanAddress
+		{
+			get { return _scanAddress; }
+			set { _scanAddress = value; }
 		}
 
 		private void NetScanDialog_Activated(object sender, EventArgs e)
@@ -45,7 +52,7 @@ namespace VeldeLio
 		{
 			VeldeLio.UdpChannelMessage request = new UdpChannelMessage();
 			request.Add("request", "echo");
-			chnl.SendMessage(request, new IPEndPoint(IPAddress.Broadcast, 8002));
+			chnl.SendMessage(request, new IPEndPoint(_scanAddress, 8002));
 		}
 
 		private void chnl_MessageReceived(object sender, UdpChannelMessageReceivedEventArgs e)

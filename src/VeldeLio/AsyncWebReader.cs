@@ -1,8 +1,11 @@
 using System;
 using System.Net;
+using System.IO;
 
 namespace VeldeLio
 {
+	public delegate void AsyncWebReaderDataReadyEventHandler(object sender, AsyncWebReaderDataReadyEventArgs e);
+
 	public class AsyncWebReaderDataReadyEventArgs : EventArgs
 	{
 		WebResponse _response;
@@ -29,6 +32,55 @@ namespace VeldeLio
 		public int Offset
 		{
 			get { return _offset; }
+		}
+	}
+
+	public class AsyncWebReader
+	{
+		WebRequest _request;
+
+		public AsyncWebReader()
+		{
+		}
+
+		public event AsyncWebReaderDataReadyEventHandler DataReady;
+
+		public void Start(Uri uri)
+		{
+			_request = WebRequest.Create(uri);
+			_request.BeginGetResponse(ResponseCallback, _request);
+		}
+
+		public void Stop()
+		{
+			if (_request != null)
+				_request.Abort();
+		}
+
+		private void ResponseCallback(IAsyncResult ar)
+		{
+			try
+			{
+				using (WebResponse response = ((WebRequest)ar.AsyncState).EndGetResponse(ar))
+				using (Stream stream = response.GetResponseStream())
+				{
+					byte[] buffer = new byte[4096];
+					int offset = 0;
+					int count;
+					while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+					{
+						byte[] data = new byte[count];
+						Array.Copy(buffer, data, count);
+						if (DataReady != null)
+							DataReady(this, new AsyncWebReaderDataReadyEventArgs(response, offset, data));
+						offset += count;
+					}
+				}
+			}
+			catch (Exception)
+			{
+				// the request was stopped or the connection ended: the reading ends quietly
+			}
 		}
 	}
 }

@@ -10,6 +10,8 @@ namespace VeldeLio
 	{
 	}
 
+	public delegate void MultipartResponseReadyEventHandler(object sender, MultipartResponseReadyEventArgs e);
+
 	public class MultipartResponseReadyEventArgs: EventArgs
 	{
 		Stream _contentStream;
@@ -82,6 +84,8 @@ namespace VeldeLio
 					{
 						if (_boundaryPos < _boundary.Length - 2)
 						{
+							if (_boundaryPos > i && !_preamble && !_epilog)
+								ProcessEmbeddedData(Encoding.ASCII.GetBytes(_boundary), 0, _boundaryPos - i, false);
 							_boundaryPos = 0;
 						}
 						else
@@ -107,7 +111,7 @@ namespace VeldeLio
 			}
 			if (!_preamble && !_epilog)
 			{
-				ProcessEmbeddedData(data, startPos, data.Length - startPos, false);
+				ProcessEmbeddedData(data, startPos, (_boundaryPos > 0 ? endPos : data.Length) - startPos, false);
 			}
 		}
 
