@@ -14,12 +14,14 @@ namespace VeldeLio.Example
 		[STAThread]
 		static void Main(string[] args)
 		{
-			NetScanDialog dialog = new NetScanDialog();
-			if (args.Length > 0)
-				dialog.ScanAddress = IPAddress.Parse(args[0]);
-			if (dialog.ShowDialog() != DialogResult.OK)
-				return;
-			_device = dialog.SelectedDevice;
+			using (NetScanDialog dialog = new NetScanDialog())
+			{
+				if (args.Length > 0)
+					dialog.ScanAddress = IPAddress.Parse(args[0]);
+				if (dialog.ShowDialog() != DialogResult.OK)
+					return;
+				_device = dialog.SelectedDevice;
+			}
 
 			Form form = new Form();
 			form.Text = _device.description;

@@ -1,5 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Windows.Forms;
 using NUnit.Framework;
 using VeldeLio;
@@ -46,6 +52,45 @@ namespace VeldeLio.Tests
 				Pump.For(1000);
 				Assert.AreEqual(count, view.ImageCounter);
 			}
+		}
+
+		// a server that writes a space before the boundary parameter, a boundary that starts with dashes
+		// and part headers in lower case
+		[Test]
+		public void ShowsFramesOfOtherHeaderForms()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			MemoryStream jpeg = new MemoryStream();
+			using (Bitmap bitmap = new Bitmap(8, 8))
+				bitmap.Save(jpeg, ImageFormat.Jpeg);
+			using (Form form = new Form())
+			{
+				CameraView view = new CameraView();
+				form.Controls.Add(view);
+				form.Show();
+				view.StartReceive(new Uri("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/"));
+				using (TcpClient client = listener.AcceptTcpClient())
+				using (NetworkStream stream = client.GetStream())
+				{
+					StreamReader request = new StreamReader(stream, Encoding.ASCII);
+					while (request.ReadLine().Length > 0)
+					{
+					}
+					Write(stream, "HTTP/1.0 200 OK\r\nContent-Type: multipart/x-mixed-replace; boundary=--frame\r\n\r\n"
+						+ "----frame\r\ncontent-type: image/jpeg\r\n\r\n");
+					stream.Write(jpeg.ToArray(), 0, (int)jpeg.Length);
+					Write(stream, "\r\n----frame--\r\n");
+				}
+				listener.Stop();
+				Assert.IsTrue(Pump.Until(delegate { return view.ImageCounter == 1; }, 5000));
+			}
+		}
+
+		private static void Write(Stream stream, string text)
+		{
+			byte[] data = Encoding.ASCII.GetBytes(text);
+			stream.Write(data, 0, data.Length);
 		}
 
 		[Test]

@@ -82,8 +82,9 @@ namespace VeldeLio.Tests
 			message.Add("request", "echo");
 			message.Add("http_port", "8080");
 			sender.SendMessage(message, new IPEndPoint(IPAddress.Loopback, 48002));
+			sender.SendMessage(message, new IPEndPoint(IPAddress.Loopback, 48002));
 
-			Assert.IsTrue(Pump.Until(delegate { lock (_received) return _received.Count > 0; }, 5000));
+			Assert.IsTrue(Pump.Until(delegate { lock (_received) return _received.Count > 1; }, 5000));
 			lock (_received)
 			{
 				Assert.AreEqual(message, _received[0].Message);
@@ -91,10 +92,38 @@ namespace VeldeLio.Tests
 			}
 		}
 
+		// fails as a handler may, on a dialog that is gone: the channel must go on receiving
 		private void MessageReceived(object sender, UdpChannelMessageReceivedEventArgs e)
 		{
 			lock (_received)
 				_received.Add(e);
+			throw new ObjectDisposedException("NetScanDialog");
+		}
+
+		[Test]
+		public void DisposedDialogReleasesItsPort()
+		{
+			using (UdpClient device = new UdpClient(new IPEndPoint(IPAddress.Loopback, 8002)))
+			{
+				device.Client.ReceiveTimeout = 5000;
+				using (_dialog = new NetScanDialog())
+				{
+					_dialog.ScanAddress = IPAddress.Loopback;
+					_dialog.Activated += new EventHandler(CloseDialog);
+					_dialog.ShowDialog();
+				}
+				IPEndPoint dialogEnd = null;
+				device.Receive(ref dialogEnd);
+				device.Connect(dialogEnd);
+				device.Send(new byte[1], 1);
+				SocketException refused = Assert.Throws<SocketException>(delegate { device.Receive(ref dialogEnd); });
+				Assert.AreEqual(SocketError.ConnectionRefused, refused.SocketErrorCode);
+			}
+		}
+
+		private void CloseDialog(object sender, EventArgs e)
+		{
+			_dialog.Close();
 		}
 	}
 }

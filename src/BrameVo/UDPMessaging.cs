@@ -78,26 +78,45 @@ namespace VeldeLio
 			_socket.SendTo(System.Text.Encoding.ASCII.GetBytes(sb.ToString()), destination);
 		}
 
+		public void Close()
+		{
+			_socket.Close();
+		}
+
 		private void BeginReceiveNextMessage()
 		{
 			EndPoint rxSource = new IPEndPoint(IPAddress.Any, 0);
 			byte[] rxBuffer = new byte[1536];
 
-			_socket.BeginReceiveFrom(rxBuffer, 0, rxBuffer.Length, SocketFlags.None, ref rxSource, DataReceivedCallback, rxBuffer);
+			try
+			{
+				_socket.BeginReceiveFrom(rxBuffer, 0, rxBuffer.Length, SocketFlags.None, ref rxSource, DataReceivedCallback, rxBuffer);
+			}
+			catch (ObjectDisposedException)
+			{
+				// the channel is closed: receiving ends
+			}
 		}
 
 		private void DataReceivedCallback(IAsyncResult ar)
 		{
-			EndPoint rxSource = new IPEndPoint(IPAddress.Any, 0);
-			int bytesReceived = _socket.EndReceiveFrom(ar, ref rxSource);
-
-			byte[] rxBuffer = (byte[])ar.AsyncState;
-			string dataString = System.Text.Encoding.ASCII.GetString(rxBuffer, 0, bytesReceived);
-
-			UdpChannelMessage message = StringToMessage(dataString);
-			if (message != null)
+			try
 			{
-				OnMessageReceived(message, rxSource);
+				EndPoint rxSource = new IPEndPoint(IPAddress.Any, 0);
+				int bytesReceived = _socket.EndReceiveFrom(ar, ref rxSource);
+
+				byte[] rxBuffer = (byte[])ar.AsyncState;
+				string dataString = System.Text.Encoding.ASCII.GetString(rxBuffer, 0, bytesReceived);
+
+				UdpChannelMessage message = StringToMessage(dataString);
+				if (message != null)
+				{
+					OnMessageReceived(message, rxSource);
+				}
+			}
+			catch (Exception)
+			{
+				// neither a socket error nor a failing handler may end the process or the receiving
 			}
 
 			BeginReceiveNextMessage();

@@ -10,6 +10,10 @@ namespace VeldeLio
 			{
 				components.Dispose();
 			}
+			if (disposing)
+			{
+				chnl.Close();
+			}
 			base.Dispose(disposing);
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.IO;
+using System.Threading;
 
 namespace VeldeLio
 {
@@ -48,7 +49,7 @@ namespace VeldeLio
 		public void Start(Uri uri)
 		{
 			_request = WebRequest.Create(uri);
-			_request.BeginGetResponse(ResponseCallback, _request);
+			ThreadPool.QueueUserWorkItem(new WaitCallback(Read), _request);
 		}
 
 		public void Stop()
@@ -57,11 +58,12 @@ namespace VeldeLio
 				_request.Abort();
 		}
 
-		private void ResponseCallback(IAsyncResult ar)
+		// reads on a pool thread, never on the caller's, until the stream ends or Stop aborts the request
+		private void Read(object request)
 		{
 			try
 			{
-				using (WebResponse response = ((WebRequest)ar.AsyncState).EndGetResponse(ar))
+				using (WebResponse response = ((WebRequest)request).GetResponse())
 				using (Stream stream = response.GetResponseStream())
 				{
 					byte[] buffer = new byte[4096];

@@ -15,7 +15,7 @@ namespace VeldeLio
 			_imageCounter = 0;
 			_asyncWebReader = new AsyncWebReader();
 			_asyncWebReader.DataReady += new AsyncWebReaderDataReadyEventHandler(DataReady);
-			_regexContentType = new Regex(@"(?<value>[-a-zA-Z0-9/]+)(?:;boundary=(?<boundary>[-a-zA-Z0-9]+))?");
+			_regexContentType = new Regex(@"(?<value>[-a-zA-Z0-9/]+)(?:;\s*boundary=(?<boundary>[-a-zA-Z0-9]+))?");
 			InitializeComponent();
 		}
 

@@ -8,6 +8,10 @@ namespace VeldeLio
 {
 	public class ResponseHeaders: Dictionary<string, string>
 	{
+		public ResponseHeaders()
+			: base(StringComparer.OrdinalIgnoreCase)
+		{
+		}
 	}
 
 	public delegate void MultipartResponseReadyEventHandler(object sender, MultipartResponseReadyEventArgs e);
