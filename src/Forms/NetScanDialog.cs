@@ -50,7 +50,7 @@ namespace VeldeLio
 
 		private void BroadcastRequest()
 		{
-			VeldeLio.UdpChannelMessage request = new UdpChannelMessage();
+			UdpChannelMessage request = new UdpChannelMessage();
 			request.Add("request", "echo");
 			chnl.SendMessage(request, new IPEndPoint(_scanAddress, 8002));
 		}

@@ -75,7 +75,7 @@ namespace VeldeLio
 			}
 
 			byte[] data = System.Text.Encoding.ASCII.GetBytes(sb.ToString());
-			_socket.SendTo(System.Text.Encoding.ASCII.GetBytes(sb.ToString()), destination);
+			_socket.SendTo(data, destination);
 		}
 
 		public void Close()
